@@ -74,7 +74,7 @@ namespace subtitle_convert
 		
 		public void execute(string template_filename, string output_filename, string subtitle_dir){
 			string[] splitted_template_text = Regex.Split(this.loadTemplate(template_filename), this.template_splitter);
-			StreamWriter writer = new StreamWriter(output_filename);
+			using StreamWriter writer = new StreamWriter(output_filename);
 			
 			// Placeholders are replaced only in the part before the marker.
 			splitted_template_text[0] = splitted_template_text[0].Replace("%%flash_fps%%", readIni("flash_fps","24.0"));

@@ -75,5 +75,7 @@ public class SubtitleConvertTests
 		Assert.Contains("ファイル " + template_filename + " が開けません.", runMain(temp_dir, template_filename));
 		File.WriteAllText(template_filename, "a\n//%%transtext%%\nb\n");
 		Assert.Contains("字幕フォルダが開けません.", runMain(Path.Combine(temp_dir, "none"), template_filename, Path.Combine(temp_dir, "out.sc")));
+		// The output written before the failure is closed: it can be opened for no one else.
+		File.Open(Path.Combine(temp_dir, "out.sc"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 	}
 }
