@@ -74,8 +74,9 @@ public class SubtitleConvertTests
 		string template_filename = Path.Combine(temp_dir, "none.tpl");
 		Assert.Contains("ファイル " + template_filename + " が開けません.", runMain(temp_dir, template_filename));
 		File.WriteAllText(template_filename, "a\n//%%transtext%%\nb\n");
-		Assert.Contains("字幕フォルダが開けません.", runMain(Path.Combine(temp_dir, "none"), template_filename, Path.Combine(temp_dir, "out.sc")));
-		// The output written before the failure is closed: it can be opened for no one else.
-		File.Open(Path.Combine(temp_dir, "out.sc"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+		string output_filename = Path.Combine(temp_dir, "out.sc");
+		Assert.Contains("字幕フォルダが開けません.", runMain(Path.Combine(temp_dir, "none"), template_filename, output_filename));
+		// The output is closed after the failure, so it can be opened exclusively.
+		File.Open(output_filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
 	}
 }
